@@ -455,12 +455,13 @@ public class AdManager : MonoBehaviour,IRecieverMessage
 
     private void SyncTimer()
     {
-        // gameTime moves in whole seconds, and deviceTime is reset to now, so the fraction of a
-        // second is lost at each step. Example: 1.7 s adds 1 and drops 0.7.
+        // gameTime and deviceTime move by the same whole seconds, so the fraction of a second
+        // carries over to the next step. Example: 1.7 s adds 1 and keeps 0.7.
         if (Time.realtimeSinceStartup - deviceTime >= 1.0f)
         {
-            gameTime += ((long)(Time.realtimeSinceStartup - deviceTime));
-            deviceTime = Time.realtimeSinceStartup;
+            long seconds = (long)(Time.realtimeSinceStartup - deviceTime);
+            gameTime += seconds;
+            deviceTime += seconds;
         }
     }
 
@@ -951,9 +952,8 @@ public class AdManager : MonoBehaviour,IRecieverMessage
         long t = 0;
         string timeStr = string.Empty;
         // Example: with a limit of 3 and a spend interval of 600, the first call at time T sets
-        // the expiry to T+600; the second and third pass; the fourth is refused and the spend flag
-        // is cleared, but the expiry stays at T+600 because the recovery flag is only cleared when
-        // an expiry is reached.
+        // the expiry to T+600; the second and third pass; the fourth is refused, the spend flag
+        // is cleared, and the expiry moves to the time of the refusal plus the recovery interval.
         if(actionCnt < actionLimit)
         {
             actionCnt++;
