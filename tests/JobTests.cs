@@ -105,8 +105,8 @@ public class JobTests : GameTest
     {
         Boot("autoprod_interstitial_range=100-200|500-600", "autoprod_interstitial_cnt=2|1",
              "inter_rate_ja_autoprod_chartboost=1");
-        ad.ShowAutoProdInter(50);
-        ad.ShowAutoProdInter(50);
+        ad.ShowAutoProdInter(300);
+        ad.ShowAutoProdInter(300);
         ad.ShowAutoProdInter(150);
         Frames(2);
         Assert.DoesNotContain("Chartboost interstitial", Output);
