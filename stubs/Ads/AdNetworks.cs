@@ -39,7 +39,7 @@ public class AD_AdMob
     {
         string id;
         interstitialID.TryGetValue(AdManager.instance.interstitial_type,out id);
-        AdStandIn.Show("AdMob interstitial " + id);
+        AdStandIn.Show(id == null ? "AdMob interstitial" : "AdMob interstitial " + id);
         yield break;
     }
 
