@@ -423,10 +423,12 @@ public class AdManager : MonoBehaviour,IRecieverMessage
                 }
             }
             logger.AppendLine("err:" + data.www.error);
-            // A failed request is dropped without its action running, so a failed time sync leaves
-            // gameTime unchanged.
+            Debug.LogError(logger.ToString());
+            // A failed request is sent again a second later from the back of the queue; its action
+            // runs only when it succeeds, so gameTime stays as it is until then.
             data.www.Dispose();
         	requestQueue.RemoveAt(0);
+            StartCoroutine(RetryRequest(data));
             return;
         }
 
@@ -451,6 +453,13 @@ public class AdManager : MonoBehaviour,IRecieverMessage
             requestQueue.RemoveAt(0);
             return;
         }
+    }
+
+    IEnumerator RetryRequest(RequestData data)
+    {
+        yield return new WaitForSeconds(1f);
+        data.www = new WWW(data.www.url);
+        requestQueue.Add(data);
     }
 
     private void SyncTimer()
@@ -567,6 +576,11 @@ public class AdManager : MonoBehaviour,IRecieverMessage
                 {                                  
                     //画面更新動かさないので順次呼び出し
                     yield return StartCoroutine(HideBanner());
+                    // Banners paused during the hide wait stay hidden until ResumeShowingBanner.
+                    if(!isShowBanner)
+                    {
+                        break;
+                    }
                     oldShowBannerID = nowShowBannerID;
                     //画面更新を走らせる
                     yield return StartCoroutine(ShowBannerByType(i));
@@ -632,6 +646,7 @@ public class AdManager : MonoBehaviour,IRecieverMessage
         //ターゲットインタースティシャルを検知した場合はインタースティシャルの表示を行わない
         if(AD_AMoAdManager.ins.targetSID != string.Empty)
         {
+            DelayInterCallback();
             return;
         }
 #endregion

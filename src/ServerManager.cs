@@ -35,6 +35,9 @@ public class ServerManager : MonoBehaviour
             Debug.LogError("url:" + www.url + " err:" + www.error);
             www.Dispose();
             ServerErrorDialog();
+            //1秒後に読み直す
+            yield return new WaitForSeconds(1f);
+            StartCoroutine(LoadBind());
             yield break;
         }
 

@@ -10,6 +10,10 @@ public class JobTests : GameTest
     public void StartUpLoadsTheBindsShowsTheStartInterstitialAndIsInitedOnClose()
     {
         objects.AddRange(Program.Setup(server));
+        // The binds' first load fails on the network: the error dialog opens and the load is sent again.
+        WWW.server = "http://127.0.0.1:1";
+        RunUntil(() => Output.Contains("通信エラー"));
+        WWW.server = server;
         var second = new GameObject("second");
         objects.Add(second);
         second.AddComponent<AdManager>();

@@ -36,7 +36,7 @@ public class RuleTests : GameTest
             AD_AMoAdManager.ins.targetSID = string.Empty;
         }
         Frames(2);
-        Assert.Equal(3, calls);
+        Assert.Equal(4, calls);
         Assert.Equal(1, Count("Chartboost interstitial: show"));
     }
 
