@@ -1172,7 +1172,7 @@ public class AdManager : MonoBehaviour,IRecieverMessage
         }
     }
 
-    private void ShowInterCharboostWebView()
+    private void ShowInterChartboostVideo()
     {
         
         StartCoroutine(AD_Chartboost.instance.ShowRewardVideo());
@@ -1249,7 +1249,7 @@ public class AdManager : MonoBehaviour,IRecieverMessage
                 ShowInterChartboost();
                 break;
             case 4:
-                ShowInterCharboostWebView();
+                ShowInterChartboostVideo();
                 break;
             case 5:
                 ShowInterAdStir();
