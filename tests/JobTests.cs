@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// One test for each job in shared/JOBS.md, in its order.
+// One test for each of AdManager's jobs.
 public class JobTests : GameTest
 {
     [Fact]
