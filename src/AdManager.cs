@@ -426,9 +426,9 @@ public class AdManager : MonoBehaviour,IRecieverMessage
             Debug.LogError(logger.ToString());
             // A failed request is sent again a second later from the back of the queue; its action
             // runs only when it succeeds, so gameTime stays as it is until then.
+            StartCoroutine(RetryRequest(data,data.www.url));
             data.www.Dispose();
         	requestQueue.RemoveAt(0);
-            StartCoroutine(RetryRequest(data));
             return;
         }
 
@@ -455,10 +455,10 @@ public class AdManager : MonoBehaviour,IRecieverMessage
         }
     }
 
-    IEnumerator RetryRequest(RequestData data)
+    IEnumerator RetryRequest(RequestData data,string url)
     {
         yield return new WaitForSeconds(1f);
-        data.www = new WWW(data.www.url);
+        data.www = new WWW(url);
         requestQueue.Add(data);
     }
 
